@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace IxreZa.Export
+{
+    public class FormExportAnalogListe : Form
+    {
+    }
+}

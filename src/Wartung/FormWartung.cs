@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace IxreZa.Wartung
+{
+    public class FormWartung : Form
+    {
+    }
+}

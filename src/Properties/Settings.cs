@@ -33,12 +33,11 @@ namespace IxreZa.Properties
         /// <summary>
         /// The database server as "host,port"; by default the SQL Server stand-in on this machine.
         /// </summary>
-        [UserScopedSetting]
+        [ApplicationScopedSetting]
         [DefaultSettingValue("localhost,14330")]
         public string Server
         {
             get { return (string)this["Server"]; }
-            set { this["Server"] = value; }
         }
     }
 }

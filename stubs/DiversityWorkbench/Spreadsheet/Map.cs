@@ -98,7 +98,7 @@ namespace DiversityWorkbench.Spreadsheet
             PointF[] Up = { new PointF(X, T), new PointF(Ri, B), new PointF(L, B) };
             PointF[] Down = { new PointF(L, T), new PointF(Ri, T), new PointF(X, B) };
             PointF[] Diamond = { new PointF(X, T), new PointF(Ri, Y), new PointF(X, B), new PointF(L, Y) };
-            using (Pen P = new Pen(C, Math.Max(1f, R.Width / 8)))
+            using (Pen P = new Pen(C, Math.Max(1f, Math.Min(4f, R.Width / 8))))
             using (SolidBrush Br = new SolidBrush(C))
             {
                 switch (Symbol)

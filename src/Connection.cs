@@ -337,6 +337,21 @@ namespace IxreZa
             return dt.Rows[0][0];
         }
 
+        /// <summary>
+        /// Runs a statement with parameters on the current catalog and returns the number of
+        /// changed rows; errors are thrown.
+        /// </summary>
+        internal static int Execute(string SQL, params SqlParameter[] Parameters)
+        {
+            using (SqlConnection Con = new SqlConnection(ConnectionString()))
+            using (SqlCommand Command = new SqlCommand(SQL, Con))
+            {
+                Command.Parameters.AddRange(Parameters);
+                Con.Open();
+                return Command.ExecuteNonQuery();
+            }
+        }
+
         #endregion
     }
 }

@@ -17,17 +17,19 @@ namespace IxreZa.Export
         #region Felder
 
         private DataGridView dataGridView = new DataGridView();
+        private Func<DataTable> _Rows;
 
         #endregion
 
         #region Formular
 
-        public FormExport() : this("Export - Sippen je Quadrant")
+        public FormExport() : this("Export - Sippen je Quadrant", Rows)
         {
         }
 
-        protected FormExport(string Title)
+        protected FormExport(string Title, Func<DataTable> Rows)
         {
+            this._Rows = Rows;
             this.dataGridView.Dock = DockStyle.Fill;
             this.dataGridView.ReadOnly = true;
             this.dataGridView.AllowUserToAddRows = false;
@@ -59,7 +61,7 @@ namespace IxreZa.Export
             try
             {
                 this.Cursor = Cursors.WaitCursor;
-                this.dataGridView.DataSource = this.Rows();
+                this.dataGridView.DataSource = this._Rows();
                 this.dataGridView.Columns[0].FillWeight = 25;
             }
             catch (SqlException ex)
@@ -74,36 +76,28 @@ namespace IxreZa.Export
         #region Zeilen
 
         /// <summary>
-        /// The column whose values become one row each; the other column's values are joined.
+        /// One row per quadrant, sorted, with its taxa: Quadrant, Taxa.
         /// </summary>
-        protected virtual string KeyColumn
+        public static DataTable Rows()
         {
-            get { return "Quadrant"; }
+            return Group("Quadrant", "Taxon", "Taxa");
         }
 
         /// <summary>
-        /// The name of the column with the joined values.
+        /// One row per value of KeyColumn ("Quadrant" or "Taxon"), sorted, with the values of
+        /// ValueColumn joined by ", " in the column ListColumn.
         /// </summary>
-        protected virtual string ListColumn
+        protected static DataTable Group(string KeyColumn, string ValueColumn, string ListColumn)
         {
-            get { return "Taxa"; }
-        }
-
-        /// <summary>
-        /// One row per value of KeyColumn, sorted, with the other values joined by ", ".
-        /// </summary>
-        public DataTable Rows()
-        {
-            string ValueColumn = this.KeyColumn == "Quadrant" ? "Taxon" : "Quadrant";
             DataTable Result = new DataTable();
-            Result.Columns.Add(this.KeyColumn);
-            Result.Columns.Add(this.ListColumn);
+            Result.Columns.Add(KeyColumn);
+            Result.Columns.Add(ListColumn);
             DataRow Row = null;
-            foreach (DataRow R in Pairs(this.KeyColumn + ", " + ValueColumn).Rows)
+            foreach (DataRow R in Pairs(KeyColumn + ", " + ValueColumn).Rows)
             {
-                if (Row == null || Row[0].ToString() != R[this.KeyColumn].ToString())
+                if (Row == null || Row[0].ToString() != R[KeyColumn].ToString())
                 {
-                    Row = Result.Rows.Add(R[this.KeyColumn], R[ValueColumn]);
+                    Row = Result.Rows.Add(R[KeyColumn], R[ValueColumn]);
                 }
                 else
                 {
@@ -116,7 +110,7 @@ namespace IxreZa.Export
         /// <summary>
         /// The distinct pairs of TK25 quadrant and taxon of the last identification (highest
         /// IdentificationSequence) of the project's finds; finds without a quadrant are left out.
-        /// OrderBy is one of the fixed column lists of Rows.
+        /// OrderBy is one of the fixed column lists of Group.
         /// </summary>
         private static DataTable Pairs(string OrderBy)
         {
@@ -149,7 +143,7 @@ namespace IxreZa.Export
             using (SaveFileDialog Dialog = new SaveFileDialog())
             {
                 Dialog.Filter = "Textdatei (*.txt)|*.txt|Alle Dateien (*.*)|*.*";
-                Dialog.FileName = "Export_" + this.KeyColumn + ".txt";
+                Dialog.FileName = "Export_" + Table.Columns[0].ColumnName + ".txt";
                 if (Dialog.ShowDialog() != DialogResult.OK)
                 {
                     return;

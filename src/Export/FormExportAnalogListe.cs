@@ -1,3 +1,5 @@
+using System.Data;
+
 namespace IxreZa.Export
 {
     /// <summary>
@@ -8,7 +10,7 @@ namespace IxreZa.Export
     {
         #region Formular
 
-        public FormExportAnalogListe() : base("Export von Taxa wie in Liste")
+        public FormExportAnalogListe() : base("Export von Taxa wie in Liste", Rows)
         {
         }
 
@@ -16,14 +18,12 @@ namespace IxreZa.Export
 
         #region Zeilen
 
-        protected override string KeyColumn
+        /// <summary>
+        /// One row per taxon, sorted, with its quadrants: Taxon, Quadranten.
+        /// </summary>
+        public static new DataTable Rows()
         {
-            get { return "Taxon"; }
-        }
-
-        protected override string ListColumn
-        {
-            get { return "Quadranten"; }
+            return Group("Taxon", "Quadrant", "Quadranten");
         }
 
         #endregion

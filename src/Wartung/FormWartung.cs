@@ -53,7 +53,7 @@ namespace IxreZa.Wartung
             try
             {
                 this.Cursor = Cursors.WaitCursor;
-                DataTable Table = this.Liste();
+                DataTable Table = Liste();
                 this.dataGridView.DataSource = Table;
                 this.labelAnzahl.Text = Table.Rows.Count.ToString() + (Table.Rows.Count == 1 ? " Fund" : " Funde") +
                     ", deren gespeicherte letzte Bestimmung nicht die neueste Bestimmung ist";
@@ -80,7 +80,7 @@ namespace IxreZa.Wartung
             }
             try
             {
-                this.Korrigieren(UnitIDs);
+                Korrigieren(UnitIDs);
             }
             catch (SqlException ex)
             {
@@ -98,7 +98,7 @@ namespace IxreZa.Wartung
         /// (highest IdentificationSequence): IdentificationUnitID, LastIdentificationCache,
         /// NeuesteBestimmung.
         /// </summary>
-        internal DataTable Liste()
+        internal static DataTable Liste()
         {
             return Connection.Select(Connection.Database(), "SELECT U.IdentificationUnitID, U.LastIdentificationCache, " +
                 "I.TaxonomicName AS NeuesteBestimmung FROM IdentificationUnit AS U " +
@@ -113,7 +113,7 @@ namespace IxreZa.Wartung
         /// Sets the cache of the finds to the name of their newest identification; returns the
         /// number of changed finds.
         /// </summary>
-        internal int Korrigieren(List<int> UnitIDs)
+        internal static int Korrigieren(List<int> UnitIDs)
         {
             int Changed = 0;
             // SQL Server takes at most 2100 parameters per command.

@@ -62,7 +62,6 @@ namespace IxreZa.Export
             {
                 this.Cursor = Cursors.WaitCursor;
                 this.dataGridView.DataSource = this._Rows();
-                this.dataGridView.Columns[0].FillWeight = 25;
             }
             catch (SqlException ex)
             {

@@ -1,4 +1,7 @@
+using System;
+using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -28,6 +31,49 @@ namespace IxreZa.Tests
         public static T Get<T>(object Owner, string Name)
         {
             return (T)Owner.GetType().GetField(Name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Owner);
+        }
+
+        /// <summary>
+        /// Runs the action that opens a dialog, inspects the dialog once it is open and closes it.
+        /// </summary>
+        public static void WhileOpen<T>(Action Open, Action<T> Inspect) where T : Form
+        {
+            Exception Failure = null;
+            bool Seen = false;
+            using (Timer Timer = new Timer())
+            {
+                Timer.Interval = 200;
+                Timer.Tick += (Sender, e) =>
+                {
+                    T Dialog = Application.OpenForms.OfType<T>().FirstOrDefault();
+                    if (Dialog != null)
+                    {
+                        Timer.Stop();
+                        Seen = true;
+                        try
+                        {
+                            Inspect(Dialog);
+                        }
+                        catch (Exception ex)
+                        {
+                            Failure = ex;
+                        }
+                        Dialog.Close();
+                    }
+                };
+                Timer.Start();
+                Open();
+            }
+            Assert.True(Seen, typeof(T).Name + " did not open");
+            if (Failure != null)
+            {
+                throw new Exception(Failure.Message, Failure);
+            }
+        }
+
+        public static T Find<T>(Control Parent) where T : Control
+        {
+            return Parent.Controls.OfType<T>().FirstOrDefault() ?? Parent.Controls.Cast<Control>().Select(C => Find<T>(C)).FirstOrDefault(C => C != null);
         }
 
         public static object Call(object Owner, string Name, params object[] Arguments)

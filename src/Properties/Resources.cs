@@ -3,7 +3,8 @@ using System.Drawing;
 namespace IxreZa.Properties
 {
     /// <summary>
-    /// The button images of the main window. The art is missing, so each is a blank placeholder.
+    /// The button images of the main window. The art is missing, so each is a blank placeholder
+    /// with a grey frame, so that buttons showing only their image can still be seen.
     /// </summary>
     internal static class Resources
     {
@@ -19,7 +20,12 @@ namespace IxreZa.Properties
 
         private static Bitmap Blank()
         {
-            return new Bitmap(16, 16);
+            Bitmap Image = new Bitmap(16, 16);
+            using (Graphics G = Graphics.FromImage(Image))
+            {
+                G.DrawRectangle(Pens.Gray, 0, 0, 15, 15);
+            }
+            return Image;
         }
     }
 }

@@ -196,12 +196,6 @@ namespace IxreZa
         {
             List<SqlParameter> Parameters = new List<SqlParameter>();
             Parameters.Add(new SqlParameter("@ProjectID", _ProjectID));
-            List<string> Names = new List<string>();
-            foreach (string URI in TaxaURIs)
-            {
-                Names.Add("@URI" + Names.Count);
-                Parameters.Add(new SqlParameter(Names[Names.Count - 1], URI));
-            }
             string SQL = "SELECT U.IdentificationUnitID, I.TaxonomicName, L.Location1, L.Location2, E.LocalityDescription, E.CollectionYear, A.AnalysisResult " +
                 "FROM IdentificationUnit AS U " +
                 "INNER JOIN CollectionProject AS P ON P.CollectionSpecimenID = U.CollectionSpecimenID " +
@@ -212,7 +206,7 @@ namespace IxreZa
                 "(SELECT MAX(IdentificationSequence) FROM Identification WHERE IdentificationUnitID = U.IdentificationUnitID) " +
                 "LEFT OUTER JOIN IdentificationUnitAnalysis AS A ON A.IdentificationUnitID = U.IdentificationUnitID AND A.AnalysisID = 2 AND A.AnalysisNumber = " +
                 "(SELECT MAX(AnalysisNumber) FROM IdentificationUnitAnalysis WHERE IdentificationUnitID = U.IdentificationUnitID AND AnalysisID = 2) " +
-                "WHERE P.ProjectID = @ProjectID AND I.NameURI IN (" + string.Join(", ", Names) + ")";
+                "WHERE P.ProjectID = @ProjectID AND I.NameURI IN (" + InList("@URI", TaxaURIs, Parameters) + ")";
             if (TK.Length > 0)
             {
                 SQL += " AND L.Location1 = @TK";
@@ -325,6 +319,20 @@ namespace IxreZa
                 Adapter.Fill(dt);
             }
             return dt;
+        }
+
+        /// <summary>
+        /// One parameter per value, added to the list; returns their names for an IN clause.
+        /// </summary>
+        internal static string InList<T>(string Prefix, List<T> Values, List<SqlParameter> Parameters)
+        {
+            List<string> Names = new List<string>();
+            foreach (T Value in Values)
+            {
+                Names.Add(Prefix + Names.Count);
+                Parameters.Add(new SqlParameter(Names[Names.Count - 1], Value));
+            }
+            return string.Join(", ", Names);
         }
 
         private static object Scalar(string SQL, params SqlParameter[] Parameters)

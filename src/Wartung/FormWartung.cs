@@ -115,24 +115,12 @@ namespace IxreZa.Wartung
         /// </summary>
         internal static int Korrigieren(List<int> UnitIDs)
         {
-            int Changed = 0;
-            // SQL Server takes at most 2100 parameters per command.
-            for (int Start = 0; Start < UnitIDs.Count; Start += 1000)
-            {
-                List<SqlParameter> Parameters = new List<SqlParameter>();
-                List<string> Names = new List<string>();
-                for (int i = Start; i < UnitIDs.Count && i < Start + 1000; i++)
-                {
-                    Names.Add("@ID" + Names.Count);
-                    Parameters.Add(new SqlParameter(Names[Names.Count - 1], UnitIDs[i]));
-                }
-                Changed += Connection.Execute("UPDATE IdentificationUnit SET LastIdentificationCache = " +
-                    "(SELECT TOP 1 I.TaxonomicName FROM Identification AS I " +
-                    "WHERE I.CollectionSpecimenID = IdentificationUnit.CollectionSpecimenID AND I.IdentificationUnitID = IdentificationUnit.IdentificationUnitID " +
-                    "ORDER BY I.IdentificationSequence DESC) " +
-                    "WHERE IdentificationUnitID IN (" + string.Join(", ", Names) + ")", Parameters.ToArray());
-            }
-            return Changed;
+            List<SqlParameter> Parameters = new List<SqlParameter>();
+            return Connection.Execute("UPDATE IdentificationUnit SET LastIdentificationCache = " +
+                "(SELECT TOP 1 I.TaxonomicName FROM Identification AS I " +
+                "WHERE I.CollectionSpecimenID = IdentificationUnit.CollectionSpecimenID AND I.IdentificationUnitID = IdentificationUnit.IdentificationUnitID " +
+                "ORDER BY I.IdentificationSequence DESC) " +
+                "WHERE IdentificationUnitID IN (" + Connection.InList("@ID", UnitIDs, Parameters) + ")", Parameters.ToArray());
         }
 
         #endregion

@@ -851,7 +851,7 @@ namespace IxreZa
 "[CollectionExternalDatasource] AS C2_E ON C2_E.ExternalDatasourceID = C0_S.ExternalDatasourceID " +
 " LEFT OUTER JOIN" +
 "[CollectionAgent] AS D1_A ON D1_A.CollectionSpecimenID = C0_S.CollectionSpecimenID AND " +
-" exists (select* from [CollectionAgent] F where D1_A.CollectionSpecimenID = F.CollectionSpecimenID group by F.CollectionSpecimenID having D1_A.CollectorsSequence = min(f.CollectorsSequence) and D1_A.CollectorsName = min(f.CollectorsName)) " +
+" D1_A.CollectorsName = (select top 1 F.CollectorsName from [CollectionAgent] F where F.CollectionSpecimenID = D1_A.CollectionSpecimenID order by F.CollectorsSequence, F.CollectorsName) " +
 " INNER JOIN" +
 "[IdentificationUnit] AS E0_U ON E0_U.CollectionSpecimenID = C0_S.CollectionSpecimenID LEFT OUTER JOIN" +
 " [Identification] AS E1_IL ON E1_IL.CollectionSpecimenID = E0_U.CollectionSpecimenID AND E1_IL.IdentificationUnitID = E0_U.IdentificationUnitID AND " +

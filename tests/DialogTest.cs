@@ -33,6 +33,9 @@ namespace IxreZa.Tests
                     Assert.Equal(System.Drawing.Color.LightSkyBlue.ToArgb(), Cell.Color.ToArgb());
                     Assert.Contains("Letzte Bestimmung des Taxon: Salix alba", Cell.Text);
                 }
+                SearchTest.Search(Form, "Salix repens");
+                DataTable dt = (DataTable)Session.Call(Form, "DtMap");
+                Assert.Equal("Maier, Gertrud", dt.Rows.Cast<DataRow>().Single()["Kartierer"]);
             }
         }
 

@@ -75,7 +75,7 @@ namespace IxreZa
             if (IxreZa.Properties.Settings.Default.FontSize != 8)
             {
                 this.initFontSize(null);
-                this.numericUpDownFontSize.Value = (decimal)IxreZa.Properties.Settings.Default.FontSize;
+                this.numericUpDownFontSize.Value = IxreZa.Properties.Settings.Default.FontSize;
             }
 
         }
@@ -134,13 +134,12 @@ namespace IxreZa
                 try
                 {
                     System.Drawing.Font F = C.Font;
-                    float FontSize = (float)IxreZa.Properties.Settings.Default.FontSize;
+                    float FontSize = IxreZa.Properties.Settings.Default.FontSize;
                     // The designer fonts are 8.25 pt, so the setting value 8 is mapped back to
                     // 8.25 to restore the original look exactly.
                     if (FontSize == 8F)
                         FontSize = 8.25F;
-                    System.Drawing.Font F1 = new System.Drawing.Font(F.FontFamily, FontSize, F.Style);
-                    C.Font = F1;
+                    C.Font = new System.Drawing.Font(F.FontFamily, FontSize, F.Style);
                 }
                 catch (Exception)
                 {

@@ -303,15 +303,13 @@ namespace IxreZa
                 DataRowView drv = (DataRowView)this.comboBoxTaxon.SelectedItem;
                 int selectedIndex = this.listBoxTaxa.SelectedIndex;
                 _TaxaURIs = new List<string>();
-                // drv[1] is the second column of the row from Connection.Taxa, and it is used as
-                // the taxon's URI.
-                _TaxaURIs.Add(drv[1].ToString());
+                _TaxaURIs.Add(drv["NameURI"].ToString());
                 // Subordinate taxa are added before synonyms, so with both boxes checked, synonyms
                 // are also looked up for every subordinate taxon. URIs already in the list are
                 // skipped, so each appears only once.
                 if (this.checkBoxHierarchy.Checked)
                 {
-                    foreach (KeyValuePair<string, string> pair in IxreZa.Taxon.SubTaxa(drv[1].ToString()))
+                    foreach (KeyValuePair<string, string> pair in IxreZa.Taxon.SubTaxa(drv["NameURI"].ToString()))
                     {
                         if (!_TaxaURIs.Contains(pair.Key))
                         {
@@ -360,7 +358,7 @@ namespace IxreZa
                 // After a search the button stays disabled until a filter change calls ResetFund,
                 // which enables it again when a project and a taxon are selected.
                 this.buttonSuche.Enabled = false;
-                bool selecdtedIDfound = false;
+                bool selectedIDfound = false;
                 // After an edit, the previously shown find is reselected by its unit ID. If it no
                 // longer appears in the new result, the old list position is used instead.
                 if (FundAnzeigen)
@@ -371,11 +369,11 @@ namespace IxreZa
                         if (dtFunde.Rows[i]["IdentificationUnitID"].ToString() == UnitID.ToString())
                         {
                             this.listBoxTaxa.SelectedIndex = i;
-                            selecdtedIDfound = true;
+                            selectedIDfound = true;
                             break;
                         }
                     }
-                    if (!selecdtedIDfound)
+                    if (!selectedIDfound)
                     {
                         this.listBoxTaxa.SelectedIndex = selectedIndex;
                     }

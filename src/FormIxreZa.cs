@@ -686,7 +686,7 @@ namespace IxreZa
             // prior status, '1' is assumed and incremented, so the first entry gets '2'. '3'
             // becomes '4', '9' jumps to 'A' and 'A' becomes 'B', so the text sort in "order by
             // AnalysisNumber desc" keeps finding the newest entry.
-            string Status = "DECLARE @UnitID int; set @UnitID = " + UnitID + "; " +
+            Connection.ExecuteSQL("DECLARE @UnitID int; set @UnitID = " + UnitID + "; " +
   "DECLARE @ID int; set @ID = (select TOP 1 CollectionSpecimenID from IdentificationUnit U where IdentificationUnitID = @UnitID); " +
    "DECLARE @Nr varchar(10); set @Nr = (select TOP 1 SUBSTRING(AnalysisNumber, 1, 1) from IdentificationUnitAnalysis where IdentificationUnitID = @UnitID and AnalysisID = 2 order by AnalysisNumber desc);  " +
    "if (@Nr is null) begin set @Nr = '1'; end; " +
@@ -699,9 +699,7 @@ namespace IxreZa
      ", '" + Connection.UserName().Replace("'", "''") + "', " +
      "convert(nvarchar(10), GETDATE(), 23)" +
      ", N'" + StatusNote.Replace("'", "''") + "'" +
-     ") ";
-
-            Connection.ExecuteSQL(Status);
+     ") ");
         }
 
         #endregion
